@@ -654,9 +654,7 @@ public class Ads : MonoBehaviour
 
         if (CFInput.GetButtonDown("Flip")) {
             if (SIS.DBManager.isPurchased("repair")) {
-                // new Quaternion(0, 0, 0, 0) has zero length rather than being the identity
-                // rotation (0, 0, 0, 1).
-                activeCar.transform.rotation = new Quaternion(0, 0, 0, 0);
+                activeCar.transform.rotation = Quaternion.identity;
                 if (activeCar.GetComponent<CarDamage>() != null) {
                     activeCar.GetComponent<CarDamage>().repair = true;
                 }

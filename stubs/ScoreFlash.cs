@@ -1,0 +1,5 @@
+// Replacement for the on-screen message library (ScoreFlash): each message is written on a line.
+public static class ScoreFlash
+{
+    public static void Push(string message) { System.Console.WriteLine(message); }
+}
