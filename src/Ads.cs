@@ -115,7 +115,7 @@ public class Ads : MonoBehaviour
             }
 
             // The checks run from vehicle40 down to vehicle2, so the highest-numbered selected
-            // vehicle wins. When none is selected, v1 is used.
+            // vehicle wins. When none is selected, or the selected slot is left empty, v1 is used.
             if (v1 != null) {
                 if (SIS.DBManager.isSelected("vehicle40")) {
                     activeCar = v40;
@@ -235,6 +235,10 @@ public class Ads : MonoBehaviour
                     activeCar = v2;
                 }
                 else {
+                    activeCar = v1;
+                }
+
+                if (activeCar == null) {
                     activeCar = v1;
                 }
             }

@@ -85,6 +85,11 @@ public class JobTests : IDisposable
         Assert.Same(Find<Ads>().v1, Car());
         Assert.True(Named("v1 parent").activeSelf);
 
+        DBManager.SetSelected("vehicle35");
+        Start("Level 1", ads => ads.v35 = null);
+        Assert.True(Find<Ads>().v1.activeInHierarchy);
+        Assert.Same(Find<Ads>().v1, Find<QuestManagerC>().Player);
+
         GameObject tagged = null;
         List<string> lines = Start("Level 1", ads => { tagged = ads.v7; tagged.tag = "Car"; ads.v1 = null; });
         Assert.Contains("V1 NULL - Proceeding", lines);
