@@ -58,6 +58,7 @@ public class Ads : MonoBehaviour
     private QuestManagerC Manager;
     private GameObject activeCar;
     private GameObject policeCar;
+    private bool selectionsApplied = false;
     
     public bool AmazonMarketAds;
     public Font fontD;
@@ -523,12 +524,11 @@ public class Ads : MonoBehaviour
             LoadScene("Store");
         }
 
-        // Each frame, the store selections are applied to the car. Every block only acts when the
-        // current state differs, so its message is pushed once rather than every frame.
-        if (Application.loadedLevelName != "Menu" && Application.loadedLevelName != "Store") {
+        // On the first frame, the store selections are applied to the car; the buttons and keys below
+        // may change them afterwards. Every block only acts when the current state differs.
+        if (Application.loadedLevelName != "Menu" && Application.loadedLevelName != "Store" && !selectionsApplied) {
 
-            // This only switches the police car on. If the player turns it off with the PoliceMode
-            // button while cop_mode is still selected, it is switched back on in the next frame.
+            // This only switches the police car on.
             if (SIS.DBManager.isSelected("cop_mode") && policeCar.activeSelf == false) {
 
                 policeCar.SetActive(true);
@@ -618,6 +618,8 @@ public class Ads : MonoBehaviour
                     ScoreFlash.Push(thisLanguageManager.GetTextValue("Cars.RWD"));
                 }
             }
+
+            selectionsApplied = true;
         }
 
         // In Menu and Store, policeCar and activeCar may be null. These handlers assume a driving

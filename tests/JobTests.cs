@@ -220,7 +220,7 @@ public class JobTests : IDisposable
     }
 
     [Fact]
-    public void StoreSelections_FwdWheelAndNone_AndPutBackTheNextFrame()
+    public void StoreSelections_FwdWheelAndNone_AndAButtonChangeStays()
     {
         DBManager.SetSelected("fwd");
         DBManager.SetSelected("wheel");
@@ -242,8 +242,8 @@ public class JobTests : IDisposable
         Frames("");
         Assert.Contains("Cop mode off", Frames("PoliceMode"));
         Assert.False(Named("Police Car").activeSelf);
-        Assert.Contains("Cop mode on: the police are after you!", Frames(""));
-        Assert.True(Named("Police Car").activeSelf);
+        Assert.Empty(Frames(""));
+        Assert.False(Named("Police Car").activeSelf);
     }
 
     [Fact]
