@@ -780,7 +780,7 @@ public class Ads : MonoBehaviour
         options.pause = true;
         options.resultCallback = HandleShowResultWithReward;
 
-        if (Advertisement.isReady())
+        if (Advertisement.isReady("rewardedVideoZone"))
         {
             Advertisement.Show("rewardedVideoZone", options);
         }

@@ -21,7 +21,7 @@ namespace UnityEngine.Advertisements
         public static void Initialize(string appId, bool testMode) { initialized = true; }
 
         // An ad is ready once the service is initialized on a supported platform.
-        public static bool isReady() { return isSupported && initialized; }
+        public static bool isReady(string zoneId = null) { return isSupported && initialized; }
 
         public static void Show() { Console.WriteLine("Unity ad: interstitial shown"); }
 
