@@ -194,7 +194,7 @@ public class JobTests : IDisposable
     }
 
     [Fact]
-    public void StoreSelections_AppliedEachFrame_EachMessageOnce()
+    public void StoreSelections_AppliedOnTheFirstFrame_EachMessageOnce()
     {
         foreach (string id in new[] { "cop_mode", "traffic", "tilt", "mt", "abs", "tcs", "esp", "awd", "fwd" })
         {
